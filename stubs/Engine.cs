@@ -23,7 +23,7 @@ namespace UnityEngine
 
         internal static List<GameObject> objects = new List<GameObject>();
         internal static List<Invoke> invokes = new List<Invoke>();
-        internal static List<(IEnumerator routine, float due)> routines = new List<(IEnumerator, float)>();
+        internal static List<(MonoBehaviour owner, IEnumerator routine, float due)> routines = new List<(MonoBehaviour, IEnumerator, float)>();
         internal static HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
         internal static int frame, tapFrame = -1;
         internal static System.Random random = new System.Random(0);
@@ -64,10 +64,10 @@ namespace UnityEngine
             return m?.Invoke(target, args);
         }
 
-        internal static void Resume(IEnumerator routine)
+        internal static void Resume(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine.MoveNext())
-                routines.Add((routine, Time.time + ((routine.Current as WaitForSeconds)?.seconds ?? 0)));
+                routines.Add((owner, routine, Time.time + ((routine.Current as WaitForSeconds)?.seconds ?? 0)));
         }
 
         static bool Due(float due) => Time.time + 0.0001f >= due;
@@ -88,8 +88,8 @@ namespace UnityEngine
                 Send(s, "Update");
             foreach (var r in routines.Where(r => Due(r.due)).ToList())
             {
-                routines.Remove(r);
-                Resume(r.routine);
+                if (routines.Remove(r))
+                    Resume(r.owner, r.routine);
             }
             foreach (Invoke i in invokes.Where(i => Due(i.due)).ToList())
             {

@@ -78,12 +78,17 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
+        /// <summary>As in Unity, turning an object off stops the coroutines of the scripts on it and below it.</summary>
         public void SetActive(bool value)
         {
             if (value != activeSelf)
                 Engine.Print(name + (value ? " shown" : " hidden"));
             activeSelf = value;
+            if (!value)
+                Engine.routines.RemoveAll(r => Below(r.owner.transform));
         }
+
+        bool Below(Transform t) => t != null && (t == transform || Below(t.parent));
     }
 
     public class Component : Object
@@ -153,7 +158,7 @@ namespace UnityEngine
         /// <summary>Runs the method to its first yield at once; the engine resumes it.</summary>
         public void StartCoroutine(string methodName)
         {
-            Engine.Resume((IEnumerator)Engine.Send(this, methodName));
+            Engine.Resume(this, (IEnumerator)Engine.Send(this, methodName));
         }
 
         public void InvokeRepeating(string methodName, float time, float repeatRate)
