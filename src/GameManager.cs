@@ -74,10 +74,11 @@ public class GameManager : MonoBehaviour
 
             case GameState.PLAY:
             // While paused the held arrow is hidden and nothing else runs, including the game-over
-            // check.
+            // check. An arrow still loading is hidden only once loaded, as turning it off would stop
+            // its loading.
             if(pauseFire)
             {
-                if(currentArrow)
+                if(currentArrow && currentArrow.currentState == ArrowState.IDLE)
                     currentArrow.transform.parent.gameObject.SetActive(!pauseFire);
                 return;
             }

@@ -207,6 +207,8 @@ public class GameTests
         printed = Run("pause off", "tap");
         Assert.Contains($" {arrow.transform.parent.name} shown\n", printed);
         Assert.Contains(" sound fireSound\n", printed);
+        printed = Run("wait 0.1", "pause on", "wait 1", "pause off", "tap").Substring(printed.Length);
+        Assert.Contains(" sound fireSound\n", printed);
     }
 
     [Fact]
