@@ -116,11 +116,12 @@ public class Target : MonoBehaviour
     public void Stop()
     {
         start = false;
-        // A target that is idle or turning up goes into MOVING_OUT at once.
-        if (currentState != TargetState.ACTIVE)
+        // An idle target is already down and goes to SLEEP at once; one that is turning finishes
+        // its turn, and one turning up then goes straight back down.
+        if (currentState == TargetState.IDLE)
         {
             timer = Time.time;
-            currentState = TargetState.MOVING_OUT;
+            currentState = TargetState.SLEEP;
         }
     }
 }

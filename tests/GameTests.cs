@@ -108,6 +108,9 @@ public class GameTests
         Assert.Equal("IDLE MOVING_IN ACTIVE MOVING_OUT IDLE ", states);
         foreach (Target t in game.targets)
             t.Stop();
+        Run("wait 0.02");
+        Assert.Equal(TargetState.SLEEP, target.currentState);
+        Assert.Equal(0.6f, board.position.y, 2);
         Run("wait 10");
         Assert.All(game.targets, t => Assert.Equal(TargetState.SLEEP, t.currentState));
     }
