@@ -190,7 +190,7 @@ public class Arrow : MonoBehaviour
     /// </summary>
     IEnumerator LoadArrow()
     {
-        yield return new WaitForSeconds(0.5f);
+        yield return new WaitForSeconds(spawnDelay);
         this.transform.parent.SetParent(Reticle.instance.cam);
         // The arrow is placed arrowDistance units in front of the camera and turns with the gaze.
         this.transform.parent.localPosition = Vector3.forward * arrowDistance;
