@@ -25,7 +25,7 @@ public class ArrowPool : MonoBehaviour
         {
             // Each arrow waits at its own slot, i + 1 units below the origin, so the pooled arrows
             // do not overlap.
-            GameObject arrow = GameObject.Instantiate(arrowPrefab, -Vector3.up * (i+1), Quaternion.identity) as GameObject;
+            GameObject arrow = GameObject.Instantiate(arrowPrefab, -Vector3.up * (i+1), Quaternion.identity);
             arrow.transform.name = "Arrow" + i.ToString("00");
             // The Arrow script must be on the prefab's first child.
             Arrow auxScript = arrow.transform.GetChild(0).GetComponent<Arrow>();

@@ -15,12 +15,12 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => o != null;
 
         /// <summary>Clones a GameObject with its children and components; the clone joins the scene.</summary>
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            GameObject clone = Clone((GameObject)original, null);
+            GameObject clone = Clone(original as GameObject, null);
             clone.transform.position = position;
             clone.transform.rotation = rotation;
-            return clone;
+            return clone as T;
         }
 
         static GameObject Clone(GameObject original, Transform parent)
